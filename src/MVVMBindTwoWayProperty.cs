@@ -13,9 +13,7 @@ namespace VM.MVVM
     {
         public Tuple<Component, PropertyInfo> Event
         {
-            // Returns ViewComponentPropertyInfo, not ViewEventPropertyInfo, so reading back does
-            // not return the value that was set.
-            get => new Tuple<Component, PropertyInfo>(ViewEventComponent, ViewComponentPropertyInfo);
+            get => new Tuple<Component, PropertyInfo>(ViewEventComponent, ViewEventPropertyInfo);
             set
             {
                 ViewEventName = value.Item2.Name;

@@ -115,11 +115,12 @@ namespace VM.MVVM
             {
                 return new MVVMUnityEventBinder(unityEvent, action);
             }
-            // Only binders with one argument are defined here, so a two-argument event also fails
-            // MakeGenericType and lands in the catch, which returns null.
+            // Binders are defined for one and two arguments; more fail MakeGenericType and land in
+            // the catch, which returns null.
+            var binderType = genericArgumentsTypes.Length == 1 ? typeof(MVVMUnityEventBinder<>) : typeof(MVVMUnityEventBinder<,>);
             try
             {
-                return (MVVMUnityEventBinderBase)Activator.CreateInstance(typeof(MVVMUnityEventBinder<>).MakeGenericType(genericArgumentsTypes), unityEvent, action);
+                return (MVVMUnityEventBinderBase)Activator.CreateInstance(binderType.MakeGenericType(genericArgumentsTypes), unityEvent, action);
             }
             catch (ArgumentException argumentException)
             {

@@ -1,0 +1,13 @@
+namespace VM
+{
+	/// <summary>
+	/// The side of its target a tooltip is placed on.
+	/// </summary>
+	public enum ETooltipOrientation
+	{
+		TOP,
+		BOTTOM,
+		LEFT,
+		RIGHT
+	}
+}

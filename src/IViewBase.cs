@@ -1,0 +1,10 @@
+namespace VM.MVVM
+{
+	/// <summary>
+	/// Marks every IView&lt;T&gt;, so a view is found without knowing T; its Set is called by
+	/// reflection.
+	/// </summary>
+	public interface IViewBase
+	{
+	}
+}

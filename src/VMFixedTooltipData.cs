@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace VM
+{
+	/// <summary>
+	/// Tooltip settings shared through the installer.
+	/// </summary>
+	[CreateAssetMenu(menuName = "VM/Tooltip/FixedTooltipData", fileName = "VMFixedTooltipData")]
+	public class VMFixedTooltipData : ScriptableObject
+	{
+		/// <summary>
+		/// Lets nestable tooltips make a view of their own instead of sharing the basic one.
+		/// </summary>
+		public bool EnableTooltipNesting;
+	}
+}
