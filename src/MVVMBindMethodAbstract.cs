@@ -162,6 +162,8 @@ namespace VM.MVVM
                 ViewModelWrapper.EventWrappedViewModelSet += OnWrappedViewModelSet;
             }
 
+            OnEnabled();
+
             // Pushes the current state straight away when the view model already holds data,
             // instead of waiting for the next change.
             if (ViewModel != null && ViewModel.IsSet)

@@ -26,6 +26,7 @@ namespace VM
 		public bool FavorToolitpDisplayOnTop;
 
 		private ETooltipType? SpecialTooltip;
+		private VMFixedTooltipView CursorTooltipView;
 
 		public GenericMonoFactory Factory
 		{
@@ -58,12 +59,12 @@ namespace VM
 		}
 
 		/// <summary>
-		/// The basic view becomes the custom special tooltip, following the pointer.
+		/// Starts the custom special tooltip: the next view placed follows the pointer until
+		/// HideSpecialTooltip.
 		/// </summary>
 		public void ShowCursorTooltip()
 		{
 			SpecialTooltip = ETooltipType.CUSTOM;
-			ShowTooltip(BasicTooltipView, null);
 		}
 
 		public void HideSpecialTooltip(ETooltipType type)
@@ -71,10 +72,17 @@ namespace VM
 			if (SpecialTooltip == type)
 			{
 				SpecialTooltip = null;
-				HideTooltip(BasicTooltipView);
+				if (CursorTooltipView)
+				{
+					HideTooltip(CursorTooltipView);
+				}
+				CursorTooltipView = null;
 			}
 		}
 
+		/// <summary>
+		/// While a special tooltip shows, other tooltips neither show nor hide.
+		/// </summary>
 		public bool ShowingSpecialTooltip()
 		{
 			return SpecialTooltip != null;
@@ -118,10 +126,16 @@ namespace VM
 
 		/// <summary>
 		/// Puts the view against the chosen side of its target, shifted along that side by the
-		/// tooltip's stored offset.
+		/// tooltip's stored offset. The first view placed after ShowCursorTooltip is shown as the
+		/// cursor tooltip.
 		/// </summary>
 		public void SetTooltipOrientation(VMFixedTooltipView view, ETooltipOrientation orientation, IFixedTooltip tooltip)
 		{
+			if (SpecialTooltip == ETooltipType.CUSTOM && !CursorTooltipView)
+			{
+				CursorTooltipView = view;
+				ShowTooltip(view, null);
+			}
 			Vector2 anchor = Anchor(view);
 			Vector2 targetSize = TargetSize(view);
 			Rect rect = view.RectTransform.rect;
@@ -156,7 +170,7 @@ namespace VM
 
 		/// <summary>
 		/// The nearest centre to the given one at which a span of the given size lies inside the
-		/// canvas span; a span wider than the canvas is kept against its far edge.
+		/// canvas span; a span wider than the canvas is aligned with the canvas's right or top edge.
 		/// </summary>
 		private static float KeepInside(float centre, float size, float canvasCentre, float canvasSize)
 		{
