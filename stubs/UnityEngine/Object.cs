@@ -287,11 +287,15 @@ namespace UnityEngine
 		public Transform GetChild(int index) => Children[index];
 
 		/// <summary>
-		/// Appends this transform to the new parent's children; the hierarchy's behaviours are
-		/// enabled or disabled to match.
+		/// Appends this transform to a new parent's children; the hierarchy's behaviours are
+		/// enabled or disabled to match. The same parent keeps the sibling order.
 		/// </summary>
 		public void SetParent(Transform newParent)
 		{
+			if (newParent == ParentTransform)
+			{
+				return;
+			}
 			ParentTransform?.Children.Remove(this);
 			ParentTransform = newParent;
 			newParent?.Children.Add(this);
