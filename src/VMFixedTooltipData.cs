@@ -5,7 +5,6 @@ namespace VM
 	/// <summary>
 	/// Tooltip settings shared through the installer.
 	/// </summary>
-	[CreateAssetMenu(menuName = "VM/Tooltip/FixedTooltipData", fileName = "VMFixedTooltipData")]
 	public class VMFixedTooltipData : ScriptableObject
 	{
 		/// <summary>

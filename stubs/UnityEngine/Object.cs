@@ -276,15 +276,9 @@ namespace UnityEngine
 		[field: SerializeField]
 		public Vector3 position { get; set; }
 
-		public Transform parent
-		{
-			get => ParentTransform;
-			set => SetParent(value);
-		}
+		public Transform parent => ParentTransform;
 
 		public int childCount => Children.Count;
-
-		public Transform GetChild(int index) => Children[index];
 
 		/// <summary>
 		/// Appends this transform to a new parent's children; the hierarchy's behaviours are

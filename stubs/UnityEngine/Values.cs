@@ -19,8 +19,6 @@ namespace UnityEngine
 
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-
-		public override string ToString() => $"({x}, {y})";
 	}
 
 	public struct Vector3
@@ -35,8 +33,6 @@ namespace UnityEngine
 			this.y = y;
 			this.z = z;
 		}
-
-		public override string ToString() => $"({x}, {y}, {z})";
 	}
 
 	public struct Rect
@@ -77,14 +73,6 @@ namespace UnityEngine
 		public byte g;
 		public byte b;
 		public byte a;
-
-		public Color32(byte r, byte g, byte b, byte a)
-		{
-			this.r = r;
-			this.g = g;
-			this.b = b;
-			this.a = a;
-		}
 	}
 
 	public class Sprite : Object
@@ -173,11 +161,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Method)]
 	public class RuntimeInitializeOnLoadMethodAttribute : Attribute
 	{
-		public RuntimeInitializeLoadType loadType { get; }
-
 		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType)
 		{
-			this.loadType = loadType;
 		}
 	}
 }
