@@ -188,7 +188,7 @@ namespace UnityEngine
 		{
 			if (value == null || value is Object || value is string || value is Type || value is MemberInfo || value.GetType().IsValueType)
 			{
-				return value != null && map.TryGetValue(value, out object mapped) ? mapped : value;
+				return value is Object && map.TryGetValue(value, out object mapped) ? mapped : value;
 			}
 			if (map.TryGetValue(value, out object copied))
 			{
