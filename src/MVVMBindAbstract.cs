@@ -157,7 +157,7 @@ namespace VM.MVVM
 			if (ViewModelWrapper != null)
 			{
 				OnWrappedViewModelSet();
-				ViewModelWrapper.EventWrappedViewModelSet += OnWrappedViewModelSet;
+				ViewModelWrapper.EventWrappedViewModelSet += OnWrappedViewModelChanged;
 			}
 
 			OnEnabled();
@@ -182,6 +182,18 @@ namespace VM.MVVM
 			if (ViewModelWrapper.TryGetWrappedViewModel(out ViewModel))
 			{
 				SetupViewModel();
+			}
+		}
+
+		/// <summary>
+		/// A view model set into the wrapper later is shown at once when it already holds data.
+		/// </summary>
+		private void OnWrappedViewModelChanged()
+		{
+			OnWrappedViewModelSet();
+			if (ViewModel != null && ViewModel.IsSet)
+			{
+				OnViewModelChanged();
 			}
 		}
 
@@ -237,7 +249,7 @@ namespace VM.MVVM
 			}
 			if (ViewModelWrapper != null)
 			{
-				ViewModelWrapper.EventWrappedViewModelSet -= OnWrappedViewModelSet;
+				ViewModelWrapper.EventWrappedViewModelSet -= OnWrappedViewModelChanged;
 			}
 
 			OnDisabled();

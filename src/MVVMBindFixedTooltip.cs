@@ -210,6 +210,7 @@ namespace VM.MVVM
 			else
 			{
 				Controller.ShowCursorTooltip();
+				CorrectedOrientation = Orientation;
 				Controller.SetTooltipOrientation(Tooltip, Orientation, this);
 			}
 
@@ -222,7 +223,7 @@ namespace VM.MVVM
 		{
 			// Must match the branch ShowTooltip took. Cursor tooltips are hidden as the custom
 			// special tooltip.
-			if (GetComponent<RectTransform>())
+			if (TargetRectTransform != null || GetComponent<RectTransform>())
 			{
 				Controller.HideTooltip(Tooltip);
 			}

@@ -272,6 +272,10 @@ namespace VM.MVVM
             {
                 SetupViewModel();
             }
+            if (ViewModel != null && ViewModel.IsSet)
+            {
+                OnViewModelChanged();
+            }
         }
 
         /// <summary>

@@ -185,6 +185,10 @@ namespace VM.MVVM
             {
                 SetupViewModel();
             }
+            if (ViewModel != null && ViewModel.IsSet)
+            {
+                OnViewModelChanged();
+            }
         }
 
         /// <summary>

@@ -141,6 +141,10 @@ namespace VM.MVVM
             {
                 SetupViewModel();
             }
+            if (ViewModel != null && ViewModel.IsSet)
+            {
+                OnViewModelChanged();
+            }
         }
 
         /// <summary>

@@ -23,12 +23,13 @@ namespace VM
 		}
 
 		/// <summary>
-		/// The oldest pooled instance is moved under parent; only when none is left is one created
-		/// from the prefab. A sibling index of 0 or more is applied.
+		/// The pooled instance first in sibling order is moved under parent; only when none is left
+		/// is one created from the prefab. A sibling index of 0 or more is applied.
 		/// </summary>
 		public T Get(Transform parent, int siblingIndex = -1)
 		{
 			PooledInstances.RemoveAll(instance => instance == null);
+			PooledInstances.Sort((a, b) => a.transform.GetSiblingIndex().CompareTo(b.transform.GetSiblingIndex()));
 			T result;
 			if (PooledInstances.Count > 0)
 			{

@@ -108,13 +108,16 @@ namespace VM.MVVM.Tests
 		}
 
 		[Fact]
-		public void PropertyCollectionSetsOneViewPerItem()
+		public void PropertyCollectionSetsOneViewPerItemInItemOrderAfterShrinkAndGrow()
 		{
 			var list = List<MVVMBindPropertyCollection>(Prefab("Caption", typeof(Caption)).GetComponent<Caption>());
 			Activate();
 
-			hero.Set(new Hero { Items = { "a", "b" } });
-			Assert.Equal(new[] { "a", "b" }, Shown(list));
+			hero.Set(new Hero { Items = { "a", "b", "c" } });
+			Assert.Equal(new[] { "a", "b", "c" }, Shown(list));
+			hero.Set(new Hero { Items = { "d" } });
+			hero.Set(new Hero { Items = { "e", "f", "g", "h" } });
+			Assert.Equal(new[] { "e", "f", "g", "h" }, Shown(list));
 		}
 	}
 }

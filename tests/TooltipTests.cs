@@ -138,10 +138,27 @@ namespace VM.MVVM.Tests
 			StandInHost.Frame();
 			Assert.True(View.gameObject.activeSelf);
 			Assert.Equal(new Vector3(400, 200, 0), View.transform.position);
+			StandInHost.Frame();
+			Assert.Equal(new Vector3(400, 200, 0), View.transform.position);
 			other.OnPointerEnter(new PointerEventData());
 			StandInHost.Frame();
 			Assert.False(other.IsShown);
 			tooltip.HideTooltip();
+			Assert.False(View.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TooltipShownAtTargetRectTransformHidesOnPointerExit()
+		{
+			var tooltip = Element(0, 0, new GameObject("Icon"));
+			SetSerialized(tooltip, "TargetRectTransform", Child("Target", Hero.transform).transform);
+			Activate();
+			Hero.Set(new Hero { Name = "Ann" });
+
+			tooltip.OnPointerEnter(new PointerEventData());
+			StandInHost.Frame();
+			Assert.True(View.gameObject.activeSelf);
+			tooltip.OnPointerExit(new PointerEventData());
 			Assert.False(View.gameObject.activeSelf);
 		}
 

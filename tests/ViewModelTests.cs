@@ -70,14 +70,14 @@ namespace VM.MVVM.Tests
 			var second = Child("Second", Canvas.transform).AddComponent<HeroViewModel>();
 			Activate();
 
-			wrapper.Set(first);
 			first.Set(new Hero { Name = "Ann" });
+			wrapper.Set(first);
 			Assert.Equal("Ann", text.text);
 			second.Set(new Hero { Name = "Bob" });
 			wrapper.Set(second);
-			Assert.Equal("Ann", text.text);
+			Assert.Equal("Bob", text.text);
 			first.Set(new Hero { Name = "Cid" });
-			Assert.Equal("Ann", text.text);
+			Assert.Equal("Bob", text.text);
 			second.Set(new Hero { Name = "Dan" });
 			Assert.Equal("Dan", text.text);
 		}
