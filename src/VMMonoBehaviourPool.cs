@@ -23,13 +23,12 @@ namespace VM
 		}
 
 		/// <summary>
-		/// The pooled instance first in sibling order is moved under parent; only when none is left
-		/// is one created from the prefab. A sibling index of 0 or more is applied.
+		/// The first pooled instance is moved under parent; only when none is left is one created
+		/// from the prefab. A sibling index of 0 or more is applied.
 		/// </summary>
 		public T Get(Transform parent, int siblingIndex = -1)
 		{
 			PooledInstances.RemoveAll(instance => instance == null);
-			PooledInstances.Sort((a, b) => a.transform.GetSiblingIndex().CompareTo(b.transform.GetSiblingIndex()));
 			T result;
 			if (PooledInstances.Count > 0)
 			{
@@ -51,7 +50,8 @@ namespace VM
 		}
 
 		/// <summary>
-		/// Instances stay where they are; they are deactivated only when asked.
+		/// Instances stay where they are; they are deactivated only when asked. The pool is kept in
+		/// sibling order, so Get hands instances out in the order they stand.
 		/// </summary>
 		public void ClearActive(bool deactivate)
 		{
@@ -68,6 +68,8 @@ namespace VM
 				PooledInstances.Add(instance);
 			}
 			ActiveInstances.Clear();
+			PooledInstances.RemoveAll(instance => instance == null);
+			PooledInstances.Sort((a, b) => a.transform.GetSiblingIndex().CompareTo(b.transform.GetSiblingIndex()));
 		}
 
 		public void DeactivateAllInPool()
