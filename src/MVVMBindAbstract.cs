@@ -297,6 +297,7 @@ namespace VM.MVVM
 
 		public void OnAfterDeserialize()
 		{
+			OnAfterDeserialized();
 		}
 
 		protected virtual void OnAfterDeserialized()

@@ -17,7 +17,7 @@ namespace VM.MVVM
 		}
 		protected override void OnViewModelChanged()
 		{
-			if (TryGetBindingValue(out List<string> options))
+			if (TryGetBindingValue(out List<string> options) && options != null)
 			{
 				// Replacing the options would reset the selection. The old index is restored
 				// without firing onValueChanged, even if it is now out of range.
@@ -28,8 +28,7 @@ namespace VM.MVVM
 			}
 			else
 			{
-				// Fires on an unresolved binding. A value that is not a List<string> instead
-				// passes null to AddOptions.
+				// Fires on an unresolved binding and on a value that is not a List<string>.
 				Debug.LogWarning($"VMMVBindTextMeshPro.OnViewModelChanged[{gameObject.name}]: TryGetBindingValue failed");
 			}
 		}

@@ -77,12 +77,12 @@ namespace VM.MVVM
         [SerializeField]
         private Component ViewEventComponent;
         [HideInInspector, SerializeField]
-        private System.Reflection.PropertyInfo ViewEventPropertyInfo;
+        private System.Reflection.MemberInfo ViewEventPropertyInfo;
         [SerializeField]
         private UnityEventBase ViewEvent;
-        public Tuple<Component, System.Reflection.PropertyInfo> Event 
+        public Tuple<Component, System.Reflection.MemberInfo> Event 
         { 
-            get => new Tuple<Component, System.Reflection.PropertyInfo>(ViewEventComponent, ViewEventPropertyInfo);
+            get => new Tuple<Component, System.Reflection.MemberInfo>(ViewEventComponent, ViewEventPropertyInfo);
             set
             {
                 ViewEventName = value.Item2.Name;
@@ -91,7 +91,7 @@ namespace VM.MVVM
     
                 if (ViewEventComponent != null && ViewEventPropertyInfo != null)
                 {
-                    ViewEvent = (UnityEventBase)ViewEventPropertyInfo.GetValue(ViewEventComponent);
+                    ViewEvent = (UnityEventBase)(ViewEventPropertyInfo is System.Reflection.PropertyInfo propertyInfo ? propertyInfo.GetValue(ViewEventComponent) : ((System.Reflection.FieldInfo)ViewEventPropertyInfo).GetValue(ViewEventComponent));
                 }
             }
         }
@@ -118,7 +118,7 @@ namespace VM.MVVM
             
                 foreach (var property in properties)
                 {
-                    results.Add(new ValueDropdownItem($"{type.Name}/{property.Name}", new Tuple<Component, System.Reflection.PropertyInfo>(component, type.GetProperty(property.Name))));
+                    results.Add(new ValueDropdownItem($"{type.Name}/{property.Name}", new Tuple<Component, System.Reflection.MemberInfo>(component, type.GetProperty(property.Name))));
                 }
                 var publicFields = type.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
                     .Where(fieldInfo => fieldInfo.FieldType.IsSubclassOf(typeof(UnityEventBase)))
@@ -126,9 +126,7 @@ namespace VM.MVVM
             
                 foreach (var field in publicFields)
                 {
-                    // A field is stored as the PropertyInfo of the same name, which is null when
-                    // the type has no such property.
-                    results.Add(new ValueDropdownItem($"{type.Name}/{field.Name}", new Tuple<Component, System.Reflection.PropertyInfo>(component, type.GetProperty(field.Name))));
+                    results.Add(new ValueDropdownItem($"{type.Name}/{field.Name}", new Tuple<Component, System.Reflection.MemberInfo>(component, field)));
                 }
             }
             
@@ -217,7 +215,7 @@ namespace VM.MVVM
         /// </summary>
         private void OnEnable()
         {
-            if (ViewModel != null)
+            if (ViewModel != null && ViewModelWrapper == null)
             {
                 SetupViewModel();
             }
@@ -251,11 +249,15 @@ namespace VM.MVVM
         }
 
         /// <summary>
-        /// Called with no arguments, so the chosen method must be parameterless.
+        /// Called with no arguments, so the chosen method must be parameterless. Does nothing
+        /// until a view model is bound.
         /// </summary>
         private void OnEvent()
         {
-            ViewModelMethodInfo.Invoke(ViewModel, null);
+            if (ViewModel != null)
+            {
+                ViewModelMethodInfo.Invoke(ViewModel, null);
+            }
         }
 
         /// <summary>
@@ -316,8 +318,9 @@ namespace VM.MVVM
         }
         
         /// <summary>
-        /// Looks the event up again by name on each enable. This takes over from the inspector-time
-        /// ViewEvent reference and only finds events exposed as properties.
+        /// Looks the event up again by name on each enable, as a property or else a field. This
+        /// takes over from the inspector-time ViewEvent reference; a name found as neither leaves
+        /// no event.
         /// </summary>
         private void SetupViewEvent()
         {
@@ -325,7 +328,7 @@ namespace VM.MVVM
             {
                 var type = ViewEventComponent.GetType();
                 var propertyInfo = type.GetProperty(ViewEventName);
-                ViewEvent = (UnityEventBase)propertyInfo.GetValue(ViewEventComponent);
+                ViewEvent = (UnityEventBase)(propertyInfo != null ? propertyInfo.GetValue(ViewEventComponent) : type.GetField(ViewEventName)?.GetValue(ViewEventComponent));
             }
         }
         
@@ -340,6 +343,11 @@ namespace VM.MVVM
             if (ViewModel != null)
             {
                 ViewModel.EventViewModelChanged -= OnViewModelChanged;
+            }
+
+            if (ViewModelWrapper != null)
+            {
+                ViewModelWrapper.EventWrappedViewModelSet -= OnWrappedViewModelSet;
             }
 
             if (ViewEventBinder != null)
@@ -360,6 +368,7 @@ namespace VM.MVVM
 
         public void OnAfterDeserialize()
         {
+            OnAfterDeserialized();
         }
         
         protected virtual void OnAfterDeserialized() { }

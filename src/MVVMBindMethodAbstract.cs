@@ -145,7 +145,7 @@ namespace VM.MVVM
 
         private void OnEnable()
         {
-            if (ViewModel != null)
+            if (ViewModel != null && ViewModelWrapper == null)
             {
                 SetupViewModel();
             }
@@ -236,6 +236,10 @@ namespace VM.MVVM
             {
                 ViewModel.EventViewModelChanged -= OnViewModelChanged;
             }
+            if (ViewModelWrapper != null)
+            {
+                ViewModelWrapper.EventWrappedViewModelSet -= OnWrappedViewModelSet;
+            }
             
             OnDisabled();
         }
@@ -250,6 +254,7 @@ namespace VM.MVVM
 
         public void OnAfterDeserialize()
         {
+            OnAfterDeserialized();
         }
         
         protected virtual void OnAfterDeserialized() { }

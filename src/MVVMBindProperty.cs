@@ -125,10 +125,12 @@ namespace VM.MVVM
 
         protected override void OnViewModelChanged()
         {
-            // Convert.ChangeType converts the value to the destination type, for example an int 3
-            // to a float 3.0 or to the string "3". It throws for types that do not implement
+            // A value the destination type already holds, or null (the default of a value type),
+            // is set as it is. Others go through Convert.ChangeType, for example an int 3 to a
+            // float 3.0 or to the string "3"; it throws for types that do not implement
             // IConvertible.
-            ViewComponentPropertyInfo.SetValue(ViewComponent, Convert.ChangeType( ViewModelPropertyInfo.GetValue(ViewModel), ViewComponentPropertyInfo.PropertyType));
+            var value = ViewModelPropertyInfo.GetValue(ViewModel);
+            ViewComponentPropertyInfo.SetValue(ViewComponent, value == null || ViewComponentPropertyInfo.PropertyType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, ViewComponentPropertyInfo.PropertyType));
         }
 
         protected override void OnAfterDeserialized()

@@ -42,8 +42,8 @@ namespace VM.MVVM
                 var instance = ElementPool.Get(InstantiateTransform, -1);
                 var propertyView = instance.GetComponent(typeof(IPropertyViewBase)) as IPropertyViewBase;
                 // Set is found by name on the element's IPropertyViewBase and called with the
-                // item. Elements without a Set method are still activated.
-                var method = propertyView.GetType().GetMethod("Set");
+                // item. Elements without a property view or a Set method are still activated.
+                var method = propertyView?.GetType().GetMethod("Set");
                 method?.Invoke(propertyView, new object[] { element });
                 instance.gameObject.TrySetActive(true);
             }

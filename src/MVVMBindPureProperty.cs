@@ -91,7 +91,7 @@ namespace VM.MVVM
         /// </summary>
         internal void OnEnable()
         {
-            if (ViewModel != null)
+            if (ViewModel != null && ViewModelWrapper == null)
             {
                 SetupViewModel();
             }
@@ -198,7 +198,7 @@ namespace VM.MVVM
         }
         
         /// <summary>
-        /// GetValue(...).ToString() throws when the property value is null.
+        /// A null property value gives a null string.
         /// </summary>
         public bool TryGetBindingValue(out string t)
         {
@@ -208,7 +208,7 @@ namespace VM.MVVM
                 return false;
             }
             
-            t = ViewModelPropertyInfo.GetValue(ViewModel).ToString();
+            t = ViewModelPropertyInfo.GetValue(ViewModel)?.ToString();
             return true;
         }
 

@@ -69,11 +69,11 @@ namespace VM.MVVM {
                 );
 
             // Each direct set calls a named content method by reflection, passing the named view
-            // model property value, or null when the property is missing.
+            // model property value, or null when the property or the view model is missing.
             foreach (var directSet in TooltipDescription.DirectSets) {
                 var method = directSet.ContentType.GetMethod(directSet.GetSetMethodName());
                 if(method != null) {
-                    method.Invoke(FixedTooltip.Content(), new object[]{ ViewModel.GetType().GetProperty(directSet.GetPropertyName())?.GetValue(ViewModel) });
+                    method.Invoke(FixedTooltip.Content(), new object[]{ ViewModel?.GetType().GetProperty(directSet.GetPropertyName())?.GetValue(ViewModel) });
                 }
             }
         }

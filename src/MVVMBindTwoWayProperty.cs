@@ -11,9 +11,9 @@ namespace VM.MVVM
 {
     public class MVVMBindTwoWayProperty : MVVMBindProperty
     {
-        public Tuple<Component, PropertyInfo> Event
+        public Tuple<Component, MemberInfo> Event
         {
-            get => new Tuple<Component, PropertyInfo>(ViewEventComponent, ViewEventPropertyInfo);
+            get => new Tuple<Component, MemberInfo>(ViewEventComponent, ViewEventPropertyInfo);
             set
             {
                 ViewEventName = value.Item2.Name;
@@ -22,7 +22,7 @@ namespace VM.MVVM
 
                 if (ViewEventComponent != null && ViewEventPropertyInfo != null)
                 {
-                    ViewEvent = (UnityEventBase)ViewEventPropertyInfo.GetValue(ViewEventComponent, null);
+                    ViewEvent = (UnityEventBase)(ViewEventPropertyInfo is PropertyInfo propertyInfo ? propertyInfo.GetValue(ViewEventComponent, null) : ((FieldInfo)ViewEventPropertyInfo).GetValue(ViewEventComponent));
                 }
             }
         }
@@ -33,7 +33,7 @@ namespace VM.MVVM
         private Component ViewEventComponent;
 
         [SerializeField, HideInInspector]
-        private PropertyInfo ViewEventPropertyInfo;
+        private MemberInfo ViewEventPropertyInfo;
 
         [SerializeField]
         private UnityEventBase ViewEvent;
@@ -58,14 +58,12 @@ namespace VM.MVVM
                 Type type = component.GetType();
                 foreach (PropertyInfo propertyInfo in type.GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(propertyInfo =>propertyInfo.PropertyType.IsSubclassOf(typeof(UnityEventBase))).Where(propertyInfo => !propertyInfo.GetCustomAttributes(typeof(ObsoleteAttribute), true).Any()))
                 {
-                    properties.Add(new ValueDropdownItem(type.Name + "/" + propertyInfo.Name, new Tuple<Component, PropertyInfo>(component, type.GetProperty(propertyInfo.Name))));
+                    properties.Add(new ValueDropdownItem(type.Name + "/" + propertyInfo.Name, new Tuple<Component, MemberInfo>(component, type.GetProperty(propertyInfo.Name))));
                 }
 
                 foreach (FieldInfo fieldInfo in type.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(fieldInfo =>fieldInfo.FieldType.IsSubclassOf(typeof(UnityEventBase))).Where(fieldInfo => !fieldInfo.GetCustomAttributes(typeof(ObsoleteAttribute), true).Any()))
                 {
-                    // For fields, type.GetProperty(fieldInfo.Name) is used, so the tuple's
-                    // PropertyInfo is null unless a property shares that name.
-                    properties.Add(new ValueDropdownItem(type.Name + "/" + fieldInfo.Name, new Tuple<Component, PropertyInfo>(component, type.GetProperty(fieldInfo.Name))));
+                    properties.Add(new ValueDropdownItem(type.Name + "/" + fieldInfo.Name, new Tuple<Component, MemberInfo>(component, fieldInfo)));
                 }
             }
             
@@ -105,15 +103,17 @@ namespace VM.MVVM
         }
         
         /// <summary>
-        /// Re-resolves the event object from its stored name at enable time, because PropertyInfo
-        /// does not survive Unity serialization.
+        /// Re-resolves the event object from its stored name at enable time, as a property or else
+        /// a field, because MemberInfo does not survive Unity serialization. A name found as
+        /// neither leaves no event.
         /// </summary>
         private void SetupViewEvent()
         {
             if (ViewEventComponent != null && ViewEventName != null)
             {
-                PropertyInfo fieldInfo = ViewEventComponent.GetType().GetProperty(ViewEventName);
-                ViewEvent = (UnityEventBase)fieldInfo.GetValue(ViewEventComponent);
+                Type type = ViewEventComponent.GetType();
+                PropertyInfo fieldInfo = type.GetProperty(ViewEventName);
+                ViewEvent = (UnityEventBase)(fieldInfo != null ? fieldInfo.GetValue(ViewEventComponent) : type.GetField(ViewEventName)?.GetValue(ViewEventComponent));
             }
         }
         

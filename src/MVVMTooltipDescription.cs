@@ -53,12 +53,8 @@ namespace VM.MVVM {
             Parameters.Add(parameterName, new TooltipParameter(this));
         }
 
-        /// <summary>
-        /// Reads the field directly, so a type stored only by name counts as unset until
-        /// WrappingType is read.
-        /// </summary>
         bool ParametersHideIf() {
-            return _WrappingType == null;
+            return WrappingType == null;
         }
 
         [Serializable]
@@ -76,10 +72,10 @@ namespace VM.MVVM {
             /// </summary>
             IEnumerable GetAllProperties() {
                 var properties = new List<ValueDropdownItem>();
-                if(TooltipDescription._WrappingType == null) {
+                if(TooltipDescription.WrappingType == null) {
                     return properties;
                 }
-                foreach (var property in TooltipDescription._WrappingType.GetProperties()) {
+                foreach (var property in TooltipDescription.WrappingType.GetProperties()) {
                     if (property.HasAttribute(typeof(MVVMBidingAttribute))) {
                         properties.Add(new ValueDropdownItem(property.Name, property.Name));
                     }
@@ -267,10 +263,10 @@ namespace VM.MVVM {
 
             IEnumerable GetAllProperties() {
                 var properties = new List<ValueDropdownItem>();
-                if(TooltipDescription._WrappingType == null) {
+                if(TooltipDescription.WrappingType == null) {
                     return properties;
                 }
-                foreach (var property in TooltipDescription._WrappingType.GetProperties()) {
+                foreach (var property in TooltipDescription.WrappingType.GetProperties()) {
                     if (property.HasAttribute(typeof(MVVMBidingAttribute))) {
                         properties.Add(new ValueDropdownItem(property.Name, property.Name));
                     }

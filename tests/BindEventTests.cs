@@ -25,6 +25,16 @@ namespace VM.MVVM.Tests
 		}
 	}
 
+	public class CountingMethod : MVVMBindMethod
+	{
+		public int Changes;
+
+		protected override void OnViewModelChanged()
+		{
+			Changes++;
+		}
+	}
+
 	public class BindEventTests : SceneTest
 	{
 		private readonly HeroViewModel Hero;
@@ -39,6 +49,13 @@ namespace VM.MVVM.Tests
 			var parameter = new MVVMBindPureProperty(parent);
 			parameter.Source = Choose<Tuple<Component, string>>(parameter.GetViewModelProperties(), source);
 			return parameter;
+		}
+
+		private MVVMViewModelWrapper Slot()
+		{
+			var wrapper = Child("Slot", Canvas.transform).AddComponent<MVVMViewModelWrapper>();
+			SetSerialized(wrapper, "WrappingTypeName", typeof(HeroViewModel).AssemblyQualifiedName);
+			return wrapper;
 		}
 
 		private List<string> Listen(VMEvent<string> vmEvent)
@@ -107,7 +124,7 @@ namespace VM.MVVM.Tests
 		public void ViewEventCallsViewModelMethod()
 		{
 			var binding = Child("Toggle", Hero.transform, typeof(Toggle)).AddComponent<MVVMBindMethod>();
-			binding.Event = Choose<Tuple<Component, PropertyInfo>>(binding.GetViewEventProperties(), "Toggle/onValueChanged");
+			binding.Event = Choose<Tuple<Component, MemberInfo>>(binding.GetViewEventProperties(), "Toggle/onValueChanged");
 			binding.Source = Choose<Tuple<Component, string>>(binding.GetViewModelMethods(), "Hero/Heal");
 			Activate();
 			var hero = new Hero();
@@ -130,6 +147,56 @@ namespace VM.MVVM.Tests
 		}
 
 		[Fact]
+		public void WrappedMethodBindingsHearOnlyTheirViewModelWhileEnabledAndWaitForOne()
+		{
+			var wrapper = Slot();
+			var second = Child("Second", Canvas.transform).AddComponent<HeroViewModel>();
+			var view = Child("View", wrapper.transform, typeof(Toggle));
+			var method = view.AddComponent<CountingMethod>();
+			method.Event = Choose<Tuple<Component, MemberInfo>>(method.GetViewEventProperties(), "Toggle/onValueChanged");
+			method.Source = Choose<Tuple<Component, string>>(method.GetViewModelMethods(), "Slot/Heal");
+			var counter = view.AddComponent<CountingBindMethod>();
+			counter.Source = Choose<Tuple<Component, string>>(counter.GetViewModelMethods(), "Slot/Heal");
+			Activate();
+			var toggle = view.GetComponent<Toggle>();
+
+			toggle.isOn = true;
+			wrapper.Set(Hero);
+			view.SetActive(false);
+			wrapper.Set(second);
+			second.Set(new Hero());
+			view.SetActive(true);
+			Hero.Set(new Hero());
+			var model = new Hero();
+			second.Set(model);
+			toggle.isOn = false;
+			Assert.Equal(new[] { 2, 2 }, new[] { method.Changes, counter.Changes });
+			Assert.Equal(1, model.Heals);
+		}
+
+		[Fact]
+		public void WrappedParameterHearsEachChangeOnceAfterReEnable()
+		{
+			var wrapper = Slot();
+			var label = Child("Label", wrapper.transform, typeof(TextMeshProUGUI));
+			var binding = label.AddComponent<MVVMBindTextExperimental>();
+			binding.Text = "{name}";
+			var name = Parameter(label.transform, "Slot/Name");
+			int heard = 0;
+			name.EventViewModelPropertyChanged += () => heard++;
+			SetSerialized(binding, "TextMeshProUGUI", label.GetComponent<TextMeshProUGUI>());
+			SetSerialized(binding, "Parameters", new Dictionary<string, MVVMBindPureProperty> { { "name", name } });
+			Activate();
+
+			wrapper.Set(Hero);
+			label.SetActive(false);
+			label.SetActive(true);
+			Hero.Set(new Hero { Name = "Ann" });
+			Assert.Equal(1, heard);
+			Assert.Equal("Ann", label.GetComponent<TextMeshProUGUI>().text);
+		}
+
+		[Fact]
 		public void PlaceholdersAreFilledFromBoundParameters()
 		{
 			var label = Child("Label", Hero.transform, typeof(TextMeshProUGUI));
@@ -146,6 +213,8 @@ namespace VM.MVVM.Tests
 
 			Hero.Set(new Hero { Name = "Ann", Level = 3 });
 			Assert.Equal("Ann of rank 3 meets {friend}", label.GetComponent<TextMeshProUGUI>().text);
+			Hero.Set(new Hero { Level = 4 });
+			Assert.Equal(" of rank 4 meets {friend}", label.GetComponent<TextMeshProUGUI>().text);
 		}
 	}
 }

@@ -33,6 +33,8 @@ namespace VM.MVVM.Tests
 		public string Label { get; set; }
 		public bool On { get; set; }
 		public PairEvent Changed { get; } = new PairEvent();
+		public UnityEvent Moved = new UnityEvent();
+		public UnityEngine.Object Asset { get; set; }
 	}
 
 	public class HeroView : MonoBehaviour, IView<HeroViewModel>
@@ -111,10 +113,26 @@ namespace VM.MVVM.Tests
 		}
 
 		[Fact]
+		public void DerivedValueReachesBaseTypedPropertyAndNullGivesValueTypeItsDefault()
+		{
+			var card = hero.gameObject.AddComponent<CardViewModel>();
+			var asset = Show<MVVMBindProperty>("Hero/Icon", typeof(Gauge), "Gauge/Asset").GetComponent<Gauge>();
+			var whole = Show<MVVMBindProperty>("Hero/Name", typeof(Gauge), "Gauge/Whole").GetComponent<Gauge>();
+			Activate();
+
+			var sprite = new Sprite();
+			card.Set(new Card { Icon = sprite });
+			hero.Set(new Hero { Name = "42" });
+			hero.Set(new Hero());
+			Assert.Same(sprite, asset.Asset);
+			Assert.Equal(0, whole.Whole);
+		}
+
+		[Fact]
 		public void TwoWayPropertyWritesViewChangesBack()
 		{
 			var way = Show<MVVMBindTwoWayProperty>("Hero/Alive", typeof(Toggle), "Toggle/isOn");
-			var changed = Choose<Tuple<Component, PropertyInfo>>(way.GetViewEventProperties(), "Toggle/onValueChanged");
+			var changed = Choose<Tuple<Component, MemberInfo>>(way.GetViewEventProperties(), "Toggle/onValueChanged");
 			way.Event = changed;
 			Assert.Equal(changed, way.Event);
 			Activate();
@@ -131,7 +149,7 @@ namespace VM.MVVM.Tests
 		public void TwoArgumentEventIsBound()
 		{
 			var way = Show<MVVMBindTwoWayProperty>("Hero/Alive", typeof(Gauge), "Gauge/On");
-			way.Event = Choose<Tuple<Component, PropertyInfo>>(way.GetViewEventProperties(), "Gauge/Changed");
+			way.Event = Choose<Tuple<Component, MemberInfo>>(way.GetViewEventProperties(), "Gauge/Changed");
 			Activate();
 
 			var model = new Hero();
@@ -141,6 +159,25 @@ namespace VM.MVVM.Tests
 			gauge.Changed.Invoke(1, "one");
 			Assert.True(model.Alive);
 			Assert.DoesNotContain("Error", Log);
+		}
+
+		[Fact]
+		public void EventsHeldInFieldsAreBound()
+		{
+			var way = Show<MVVMBindTwoWayProperty>("Hero/Alive", typeof(Gauge), "Gauge/On");
+			way.Event = Choose<Tuple<Component, MemberInfo>>(way.GetViewEventProperties(), "Gauge/Moved");
+			var heal = way.gameObject.AddComponent<MVVMBindMethod>();
+			heal.Event = Choose<Tuple<Component, MemberInfo>>(heal.GetViewEventProperties(), "Gauge/Moved");
+			heal.Source = Choose<Tuple<Component, string>>(heal.GetViewModelMethods(), "Hero/Heal");
+			Activate();
+
+			var model = new Hero();
+			hero.Set(model);
+			var gauge = way.GetComponent<Gauge>();
+			gauge.On = true;
+			gauge.Moved.Invoke();
+			Assert.True(model.Alive);
+			Assert.Equal(1, model.Heals);
 		}
 
 		[Fact]

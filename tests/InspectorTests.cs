@@ -42,7 +42,7 @@ namespace VM.MVVM.Tests
 			var heal = view.AddComponent<MVVMBindMethod>();
 			SetSerialized(heal, "ViewModelMethodName", "Cure");
 			SetSerialized(heal, "ViewModel", hero);
-			heal.Event = Choose<Tuple<Component, PropertyInfo>>(heal.GetViewEventProperties(), "Toggle/onValueChanged");
+			heal.Event = Choose<Tuple<Component, MemberInfo>>(heal.GetViewEventProperties(), "Toggle/onValueChanged");
 			Activate();
 
 			var model = new Hero { Level = 3 };

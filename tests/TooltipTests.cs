@@ -254,6 +254,18 @@ namespace VM.MVVM.Tests
 		}
 
 		[Fact]
+		public void DescriptionWithoutViewModelStillFillsContentAndDirectSets()
+		{
+			var tooltip = DescribedTooltip();
+			SetSerialized(tooltip.GetComponent<MVVMBindTooltipDescription>(), "ViewModel", null);
+			Activate();
+
+			tooltip.OnPointerEnter(new PointerEventData());
+			Assert.Equal("A hero", Texts(tooltip.Content())[1]);
+			Assert.Equal(1, tooltip.Content<RankContent>().Calls);
+		}
+
+		[Fact]
 		public void DeferredRefreshRunsOnceAndMissingParameterIsSkipped()
 		{
 			var tooltip = DescribedTooltip("LOST");
