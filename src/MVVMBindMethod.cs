@@ -91,7 +91,7 @@ namespace VM.MVVM
     
                 if (ViewEventComponent != null && ViewEventPropertyInfo != null)
                 {
-                    ViewEvent = (UnityEventBase)(ViewEventPropertyInfo is System.Reflection.PropertyInfo propertyInfo ? propertyInfo.GetValue(ViewEventComponent) : ((System.Reflection.FieldInfo)ViewEventPropertyInfo).GetValue(ViewEventComponent));
+                    SetupViewEvent();
                 }
             }
         }

@@ -22,7 +22,7 @@ namespace VM.MVVM
 
                 if (ViewEventComponent != null && ViewEventPropertyInfo != null)
                 {
-                    ViewEvent = (UnityEventBase)(ViewEventPropertyInfo is PropertyInfo propertyInfo ? propertyInfo.GetValue(ViewEventComponent, null) : ((FieldInfo)ViewEventPropertyInfo).GetValue(ViewEventComponent));
+                    SetupViewEvent();
                 }
             }
         }
