@@ -112,8 +112,8 @@ namespace VM.MVVM
             if (ViewEventComponent != null && ViewEventName != null)
             {
                 Type type = ViewEventComponent.GetType();
-                PropertyInfo fieldInfo = type.GetProperty(ViewEventName);
-                ViewEvent = (UnityEventBase)(fieldInfo != null ? fieldInfo.GetValue(ViewEventComponent) : type.GetField(ViewEventName)?.GetValue(ViewEventComponent));
+                PropertyInfo propertyInfo = type.GetProperty(ViewEventName);
+                ViewEvent = (UnityEventBase)(propertyInfo != null ? propertyInfo.GetValue(ViewEventComponent) : type.GetField(ViewEventName)?.GetValue(ViewEventComponent));
             }
         }
         
