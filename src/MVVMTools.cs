@@ -54,11 +54,11 @@ namespace VM.MVVM
 
         private static void AddComponentProperties(MVVMViewModel component, List<ValueDropdownItem> properties, Func<PropertyInfo, bool> checkProperty)
         {
-            foreach (PropertyInfo t in component.GetType().GetProperties())
+            foreach (PropertyInfo propertyInfo in component.GetType().GetProperties())
             {
-                if (!t.HasAttribute(typeof(MVVMBidingAttribute)) || !checkProperty((t))) continue;
-                properties.Add(new ValueDropdownItem(component.name + "/" + t.Name,
-                    new Tuple<UnityEngine.Component, string>(component, t.Name)));
+                if (!propertyInfo.HasAttribute(typeof(MVVMBidingAttribute)) || !checkProperty(propertyInfo)) continue;
+                properties.Add(new ValueDropdownItem(component.name + "/" + propertyInfo.Name,
+                    new Tuple<UnityEngine.Component, string>(component, propertyInfo.Name)));
             }
         }
 
@@ -68,11 +68,11 @@ namespace VM.MVVM
         /// </summary>
         private static void AddComponentProperties(MVVMViewModelWrapper component, List<ValueDropdownItem> properties, Func<PropertyInfo, bool> checkProperty)
         {
-            foreach (PropertyInfo t in component.WrappingType.GetProperties())
+            foreach (PropertyInfo propertyInfo in component.WrappingType.GetProperties())
             {
-                if (!t.HasAttribute(typeof(MVVMBidingAttribute)) || !checkProperty((t))) continue;
-                properties.Add(new ValueDropdownItem(component.name + "/" + t.Name,
-                    new Tuple<UnityEngine.Component, string>(component, t.Name)));
+                if (!propertyInfo.HasAttribute(typeof(MVVMBidingAttribute)) || !checkProperty(propertyInfo)) continue;
+                properties.Add(new ValueDropdownItem(component.name + "/" + propertyInfo.Name,
+                    new Tuple<UnityEngine.Component, string>(component, propertyInfo.Name)));
             }
         }
 
