@@ -151,9 +151,9 @@ namespace VM.MVVM
                     object[] parameters = new object[Parameters.Count];
                     for (int i = 0; i < Parameters.Count; i++)
                     {
-                        if (Parameters[i].TryGetBindingValue(out object t))
+                        if (Parameters[i].TryGetBindingValue(out object value))
                         {
-                            parameters[i] = t;
+                            parameters[i] = value;
                         }
                         else
                         {
